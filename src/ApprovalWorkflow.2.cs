@@ -1,25 +1,14 @@
 using Telerik.DataAccess;
-using Telerik.DataAccess.Data;
 
 namespace Telerik.Workflow
 {
-    public enum ApprovalStatus
-    {
-        Draft,
-        Approval,
-        Approved,
-        Declined,
-        Completed,
-        Inactive
-    }
-
     public class SetApprovalStatusActivity : Activity
     {
         public ApprovalStatus ApprovalStatus
         {
             get
             {
-                // An unset value reads as Draft, the first member of the enum.
+                // An unset value reads as Draft.
                 object o = GetValue("ApprovalStatus");
                 if (o == null)
                     return Workflow.ApprovalStatus.Draft;

@@ -1,6 +1,5 @@
 using System;
 using Telerik.DataAccess;
-using Telerik.DataAccess.Data;
 
 
 using Nolics.ORMapper.Base;

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 
 using Nolics.ORMapper.Base;
 
-using Telerik.Workflow.Security;
 
 namespace Telerik.Workflow
 {
@@ -167,9 +166,9 @@ namespace Telerik.Workflow
         /// </summary>
         public void Start()
         {
-            // Runs from Idle, or from Running when this object has not started it yet. Any other
+            // Runs from Created, or from Running when this object has not started it yet. Any other
             // status, or a second call, does nothing.
-            if (Status == WorkflowStatus.Idle || (Status == WorkflowStatus.Running && !_running)) 
+            if (Status == WorkflowStatus.Created || (Status == WorkflowStatus.Running && !_running)) 
             {
                 // Set before anything else, so a re-entrant or repeated Start does not attach
                 // handlers twice or execute again.

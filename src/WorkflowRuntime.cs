@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Telerik.Workflow.Data;
-using Nolics;
-using Nolics.Engine.Db;
 using System.Collections.ObjectModel;
 using Telerik.Workflow.Resources;
 using System.Threading;
 using System.Transactions;
-using Nolics.Repository;
 
 namespace Telerik.Workflow
 {
