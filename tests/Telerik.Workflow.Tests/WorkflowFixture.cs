@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using Nolics.ORMapper.Base;
+using Telerik.DataAccess;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Telerik.Workflow.Tests
+{
+    /// <summary>
+    /// One runtime serves the process, so every test shares it, on a store that starts new.
+    /// </summary>
+    public class WorkflowFixture
+    {
+        public const string StoreFile = "workflow-tests.xml";
+
+        public WorkflowFixture()
+        {
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StoreFile));
+        }
+
+        public WorkflowRuntime Runtime
+        {
+            get { return WorkflowRuntime.Instance; }
+        }
+
+        public OdbDataProvider Store
+        {
+            get { return NolicsHelper.SetConnection("Workflow"); }
+        }
+
+        /// <summary>
+        /// The stored root activities of a workflow type.
+        /// </summary>
+        public ActivitiesByType StoredActivities(Type type, ActivityExecutionStatus status)
+        {
+            ActivitiesByType query = new ActivitiesByType();
+            query.Provider = Store;
+            query.Type = type.FullName + ", " + type.Assembly.FullName;
+            query.Status = status;
+            query.LoadAll();
+            return query;
+        }
+
+        public GetWorkflow StoredWorkflow(OdbDataProvider store, Guid id)
+        {
+            GetWorkflow query = new GetWorkflow();
+            query.Provider = store;
+            query.WorkflowID = id;
+            query.LoadAll();
+            return query;
+        }
+    }
+
+    [CollectionDefinition("Workflow")]
+    public class WorkflowCollection : ICollectionFixture<WorkflowFixture>
+    {
+    }
+
+    /// <summary>
+    /// A sequence of plain activities, which completes as soon as it starts.
+    /// </summary>
+    public class SequenceWorkflow : Activity
+    {
+        public string Title
+        {
+            get { return GetValue("Title") as string; }
+            set { SetValue("Title", value); }
+        }
+
+        public override void InitializeComponent()
+        {
+            base.InitializeComponent();
+            if (Activities.Count == 0)
+            {
+                AddActivity(Load<Activity>(Transaction), "first");
+                AddActivity(Load<Activity>(Transaction), "second");
+            }
+        }
+    }
+
+    /// <summary>
+    /// A sequence that waits in a listen for its event "go".
+    /// </summary>
+    public class WaitingWorkflow : Activity
+    {
+        public override void InitializeComponent()
+        {
+            base.InitializeComponent();
+            if (Activities.Count == 0)
+            {
+                ListenActivity listen = Load<ListenActivity>(Transaction);
+                AddActivity(listen, "listen");
+                EventActivity go = Load<EventActivity>(Transaction);
+                listen.AddActivity(go, "go");
+                go.Caption = "Go";
+            }
+        }
+    }
+
+    /// <summary>
+    /// A workflow whose stored type the tests make unresolvable.
+    /// </summary>
+    public class OrphanWorkflow : SequenceWorkflow
+    {
+    }
+}
