@@ -66,7 +66,10 @@ namespace Telerik.Workflow
         /// Loads all the sub activities of this workflow from a file.
         /// </summary>
         /// <param name="filePath">The path to the file.</param>
-        protected virtual void LoadActivities(string filePath) { }
+        protected virtual void LoadActivities(string filePath)
+        {
+            this.AddActivity(new XamlReader().LoadActivityHierarchy(filePath, this.Transaction));
+        }
 
         /// <summary>
         /// Loads all the sub activities of this workflow.

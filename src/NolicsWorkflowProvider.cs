@@ -113,7 +113,7 @@ namespace Telerik.Workflow
 
             ActivitiesByType query = new ActivitiesByType();
             query.Provider = this.odbProvider;
-            query.Type = type.FullName;
+            query.Type = type.FullName + ", " + type.Assembly.FullName;
             query.Status = status;
             query.LoadAll();
             return query;

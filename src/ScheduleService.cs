@@ -94,7 +94,7 @@ namespace Telerik.Workflow {
 				if(ta.ExpiresAt > System.DateTime.Now) {
 					break;
 				}
-				ta.TimerExecute(WorkflowRuntime.Instance);
+				ta.TimerExecute(Runtime);
 				remove.Add(ta);
 			}
 			// Removal happens after the loop because a list cannot be changed while foreach walks

@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.Reflection;
+using Nolics.ORMapper.Base;
 
 namespace Telerik.Workflow
 {
@@ -11,8 +12,9 @@ namespace Telerik.Workflow
         /// activity as root of the hierarchy.
         /// </summary>
         /// <param name="xmlPath">path of XML file to be loaded.</param>
+        /// <param name="tran">the transaction in which each activity is created.</param>
         /// <returns>root activity of hierarchy.</returns>
-        public Activity LoadActivityHierarchy(String xmlPath)
+        public Activity LoadActivityHierarchy(String xmlPath, Transaction tran)
         {
             XmlDocument doc = new XmlDocument();
             // With no resolver, external DTDs and entities named in the file are not loaded.
@@ -31,7 +33,7 @@ namespace Telerik.Workflow
 
             // The type needs a public parameterless constructor. Attributes on the root element
             // are never applied; only child elements go through AddParams.
-            Object rootObj = Activator.CreateInstance(rootType);
+            Object rootObj = Activity.Load(rootType, null, tran);
             CreateHirarchy((Activity)rootObj, root);
             
             return (Activity)rootObj;
@@ -59,9 +61,9 @@ namespace Telerik.Workflow
 
                 // Properties are set before the activity is added to its parent, and each child is
                 // attached before its own children are built.
-                object obj = Activator.CreateInstance(type);
+                object obj = Activity.Load(type, null, parentAct.Transaction);
                 AddParams(obj, child);
-                parentAct.AddActivity((Activity)obj);
+                parentAct.AddActivity((Activity)obj, ((Activity)obj).Name);
                 CreateHirarchy((Activity)obj, child);
             }
         }

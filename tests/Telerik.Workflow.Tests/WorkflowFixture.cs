@@ -20,9 +20,42 @@ namespace Telerik.Workflow.Tests
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StoreFile));
         }
 
+        private Counter counter;
+        private DocumentEvents events;
+
         public WorkflowRuntime Runtime
         {
             get { return WorkflowRuntime.Instance; }
+        }
+
+        /// <summary>
+        /// The counter that external method calls reach, added to the runtime once.
+        /// </summary>
+        public Counter Counter
+        {
+            get
+            {
+                if (counter == null)
+                    Runtime.AddService(counter = new Counter());
+                return counter;
+            }
+        }
+
+        /// <summary>
+        /// Raises workflow events through the runtime's <see cref="ExternalDataExchangeService"/>.
+        /// </summary>
+        public DocumentEvents Events
+        {
+            get
+            {
+                if (events == null)
+                {
+                    ExternalDataExchangeService exchange = new ExternalDataExchangeService();
+                    Runtime.AddService(exchange);
+                    exchange.AddService(events = new DocumentEvents());
+                }
+                return events;
+            }
         }
 
         public OdbDataProvider Store
@@ -50,6 +83,31 @@ namespace Telerik.Workflow.Tests
             query.WorkflowID = id;
             query.LoadAll();
             return query;
+        }
+    }
+
+    public interface ICounter
+    {
+        void Add(int value);
+        bool IsOdd();
+    }
+
+    public class Counter : ICounter
+    {
+        public int Total;
+
+        public void Add(int value) { Total += value; }
+
+        public bool IsOdd() { return Total % 2 == 1; }
+    }
+
+    public class DocumentEvents
+    {
+        public event EventHandler<ExternalDataEventArgs> Raised;
+
+        public void Raise(Guid workflowId, string name, bool all = false)
+        {
+            Raised(this, new ExternalDataEventArgs(workflowId, name, all));
         }
     }
 
