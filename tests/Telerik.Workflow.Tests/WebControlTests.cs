@@ -1,0 +1,64 @@
+using System;
+using System.Reflection;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Telerik.Workflow.WebControls;
+using Xunit;
+
+namespace Telerik.Workflow.Tests
+{
+    [Collection("Workflow")]
+    public class WebControlTests
+    {
+        private readonly WorkflowFixture fixture;
+
+        public WebControlTests(WorkflowFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private static T Bound<T>(Guid id) where T : CompositeDataBoundControl, new()
+        {
+            T control = new T();
+            control.DataSource = new Guid[] { id };
+            control.DataBind();
+            return control;
+        }
+
+        /// <summary>
+        /// Clicks a button as its postback would.
+        /// </summary>
+        private static void Click(Control button)
+        {
+            LinkButton link = (LinkButton)button;
+            typeof(LinkButton).GetMethod("OnCommand", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(link, new object[] { new CommandEventArgs(link.CommandName, link.CommandArgument) });
+        }
+
+        [Fact]
+        public void ControlsShowTheWorkflowsCommandsAndRunThem()
+        {
+            WorkflowInstance instance = fixture.Runtime.CreateWorkflow(typeof(MachineWorkflow));
+            instance.Start();
+
+            WorkflowMenu menu = Bound<WorkflowMenu>(instance.ID);
+            Assert.Equal(4, menu.Controls.Count);
+            Assert.Equal(1, menu.CommandsCount);
+            Assert.True(menu.Controls[0].Visible);
+            Assert.False(menu.Controls[1].Visible);
+
+            Click(menu.Controls[0]);
+            StateMachineActivity machine = (StateMachineActivity)fixture.Runtime.GetWorkflow(instance.ID).Find("machine");
+            Assert.Equal("Review", machine.GetCurrentState());
+
+            WorkflowActionCommnads commands = Bound<WorkflowActionCommnads>(instance.ID);
+            Assert.Equal(2, commands.CommandsCount);
+            Assert.False(commands.Controls[0].Visible);
+            Assert.True(commands.Controls[1].Visible);
+            object raised = null;
+            commands.Command += (sender, e) => raised = e.CommandArgument;
+            Click(commands.Controls[2]);
+            Assert.Equal("decline", raised);
+        }
+    }
+}
