@@ -121,10 +121,12 @@ namespace Telerik.Workflow.Tests
             WorkflowInstance instance = Started(typeof(TimedWorkflow));
             Assert.Equal(ActivityExecutionStatus.Executing, Stored<Activity>(instance, "delay").Status);
 
-            Thread.Sleep(400);
+            for (int i = 0; i < 100 && Stored<Activity>(instance, "timer").Status == ActivityExecutionStatus.Initialized; i++)
+                Thread.Sleep(50);
+            Assert.Equal(ActivityExecutionStatus.Closed, Stored<Activity>(instance, "delay").Status);
             Assert.Equal(ActivityExecutionStatus.Executing, Stored<Activity>(instance, "timer").Status);
-            for (int i = 0; i < 50 && fixture.Runtime.GetWorkflow(instance.ID) != null; i++)
-                Thread.Sleep(100);
+            for (int i = 0; i < 100 && fixture.Runtime.GetWorkflow(instance.ID) != null; i++)
+                Thread.Sleep(50);
             Assert.Null(fixture.Runtime.GetWorkflow(instance.ID));
         }
 

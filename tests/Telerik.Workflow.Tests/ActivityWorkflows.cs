@@ -78,22 +78,22 @@ namespace Telerik.Workflow.Tests
         }
     }
 
-    /// <summary>Waits 300 ms in a delay, then 300 ms in a timer of the schedule service.</summary>
+    /// <summary>Waits in a delay for 1 s after it is made, then in a timer of the schedule service until 2 s.</summary>
     public class TimedWorkflow : BuiltWorkflow
     {
         protected override void Build()
         {
-            Add<DelayActivity>(this, "delay").ExpiresAt = DateTime.Now.AddMilliseconds(300);
-            Add<TimeActivity>(this, "timer").ExpiresAt = DateTime.Now.AddMilliseconds(600);
+            Add<DelayActivity>(this, "delay").ExpiresAt = DateTime.Now.AddSeconds(1);
+            Add<TimeActivity>(this, "timer").ExpiresAt = DateTime.Now.AddSeconds(2);
         }
     }
 
-    /// <summary>Waits in a timer due 1.5 s after it is made.</summary>
+    /// <summary>Waits in a timer due 2 s after it is made.</summary>
     public class LongTimerWorkflow : BuiltWorkflow
     {
         protected override void Build()
         {
-            Add<TimeActivity>(this, "timer").ExpiresAt = DateTime.Now.AddMilliseconds(1500);
+            Add<TimeActivity>(this, "timer").ExpiresAt = DateTime.Now.AddSeconds(2);
         }
     }
 

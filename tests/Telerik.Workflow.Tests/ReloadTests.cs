@@ -28,6 +28,7 @@ namespace Telerik.Workflow.Tests
             WorkflowInstance instance = WorkflowRuntime.Instance.CreateWorkflow(typeof(LongTimerWorkflow));
             instance.Start();
             AppDomain.CurrentDomain.SetData("id", instance.ID);
+            AppDomain.CurrentDomain.SetData("due", ((TimeActivity)instance.Find("timer")).ExpiresAt);
         }
 
         private static void StartAgain()
@@ -46,9 +47,12 @@ namespace Telerik.Workflow.Tests
             AppDomain first = NewProcess("reload.xml");
             first.DoCallBack(StartLongTimer);
             object id = first.GetData("id");
+            DateTime due = (DateTime)first.GetData("due");
             AppDomain.Unload(first);
 
-            Thread.Sleep(1600);
+            TimeSpan wait = due.AddMilliseconds(100) - DateTime.Now;
+            if (wait > TimeSpan.Zero)
+                Thread.Sleep(wait);
             AppDomain second = NewProcess("reload.xml");
             second.SetData("id", id);
             try
