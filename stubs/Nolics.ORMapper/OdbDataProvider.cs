@@ -84,7 +84,8 @@ namespace Nolics.ORMapper.Base
 		}
 
 		/// <summary>Inserts, updates or deletes the object's row; called by a commit, inside the lock.</summary>
-		internal void Write(IOdbClass obj, bool changed)
+		/// <returns>Whether a row changed.</returns>
+		internal bool Write(IOdbClass obj, bool changed)
 		{
 			DataTable table = Table(obj.GetType());
 			DataRow row = null;
@@ -92,7 +93,7 @@ namespace Nolics.ORMapper.Base
 			{
 				List<DataRow> rows = Find(table, Mapping.Of(obj.GetType()).Keys, obj.GetPrimaryKey().Keys());
 				if (rows.Count == 0 && obj.CurrentState == OdbObjectStates.Deleted)
-					return;
+					return false;
 				if (rows.Count == 0)
 					throw new NObjectException(string.Format("The {0} row to update is gone.", table.TableName));
 				row = rows[0];
@@ -100,12 +101,12 @@ namespace Nolics.ORMapper.Base
 			if (obj.CurrentState == OdbObjectStates.Deleted)
 			{
 				table.Rows.Remove(row);
-				return;
+				return true;
 			}
 			if (row == null)
 				row = table.NewRow();
 			else if (!changed)
-				return;
+				return false;
 			OdbSerializationSave values = new OdbSerializationSave();
 			obj.SaveDSData(values);
 			foreach (KeyValuePair<string, object> value in values.Values)
@@ -115,6 +116,7 @@ namespace Nolics.ORMapper.Base
 			}
 			if (row.RowState == DataRowState.Detached)
 				table.Rows.Add(row);
+			return true;
 		}
 
 		internal void Save()

@@ -41,7 +41,7 @@ namespace Nolics.ORMapper.Base
 				changed.Add(obj);
 		}
 
-		/// <summary>Checks each object, writes the inserts, updates and deletes, and saves the stores.</summary>
+		/// <summary>Checks each object, writes the inserts, updates and deletes, and saves the stores that changed.</summary>
 		public void Commit()
 		{
 			if (BeginCommit != null)
@@ -54,8 +54,7 @@ namespace Nolics.ORMapper.Base
 				List<OdbDataProvider> stores = new List<OdbDataProvider>();
 				foreach (IOdbClass obj in list)
 				{
-					obj.Provider.Write(obj, changed.Contains(obj));
-					if (!stores.Contains(obj.Provider))
+					if (obj.Provider.Write(obj, changed.Contains(obj)) && !stores.Contains(obj.Provider))
 						stores.Add(obj.Provider);
 				}
 				foreach (OdbDataProvider store in stores)
