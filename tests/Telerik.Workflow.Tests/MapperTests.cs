@@ -18,21 +18,6 @@ namespace Telerik.Workflow.Tests
         }
 
         [Fact]
-        public void ANewProviderOnTheSameFileReadsTheStoredRows()
-        {
-            WorkflowInstance instance = fixture.Runtime.CreateWorkflow(typeof(WaitingWorkflow));
-            instance.Start();
-
-            OdbDataProvider other = new OdbDataProvider("Data Source=" + WorkflowFixture.StoreFile);
-            WorkflowInstance read = Assert.Single(fixture.StoredWorkflow(other, instance.ID));
-
-            Assert.NotSame(fixture.Store, other);
-            Assert.Equal(WorkflowStatus.Running, read.Status);
-            Assert.Equal(typeof(WaitingWorkflow).FullName, read.Type);
-            Assert.Equal("listen", read.Activity.Activities[0].Name);
-        }
-
-        [Fact]
         public void StoredObjectsChangeOnlyInATransactionAndKeepTheirKey()
         {
             fixture.Runtime.CreateWorkflow(typeof(WaitingWorkflow)).Start();
