@@ -4,6 +4,7 @@
 <html>
 <head>
     <title>Document approval</title>
+    <style>.CmsButLeft { margin-right: 1em; }</style>
 </head>
 <body>
     <form id="Form" runat="server">
