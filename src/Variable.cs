@@ -19,11 +19,8 @@ namespace Telerik.Workflow
         private Transaction nn_transaction;
         private OdbObjectStates nn_state;
         private string _fld__Application;
-        private string _org__Application;
         private string _fld__Name;
-        private string _org__Name;
         private string _fld__Value;
-        private string _org__Value;
 
         #endregion
 
@@ -140,9 +137,9 @@ namespace Telerik.Workflow
         IOdbView IOdbView.LoadDSData(OdbSerializationLoad serInfo)
         {
             OdbClassHelper.BeginLoadClass(this, serInfo);
-            _fld__Application = _org__Application = (string)serInfo.GetValue("Application", false);
-            _fld__Name = _org__Name = (string)serInfo.GetValue("Name", false);
-            _fld__Value = _org__Value = (string)serInfo.GetValue("Value", false);
+            _fld__Application = (string)serInfo.GetValue("Application", false);
+            _fld__Name = (string)serInfo.GetValue("Name", false);
+            _fld__Value = (string)serInfo.GetValue("Value", false);
             return OdbClassHelper.EndLoadClass(this, serInfo, ref nn_state, ref nn_transaction, ref nn_provider, ref nn_cache);
         }
 
@@ -153,9 +150,9 @@ namespace Telerik.Workflow
         void IOdbView.SaveDSData(OdbSerializationSave serInfo)
         {
             OdbClassHelper.SaveClass(this, serInfo);
-            serInfo.SetValue("Application", this, _fld__Application, _org__Application, typeof(string));
-            serInfo.SetValue("Name", this, _fld__Name, _org__Name, typeof(string));
-            serInfo.SetValue("Value", this, _fld__Value, _org__Value, typeof(string));
+            serInfo.SetValue("Application", this, _fld__Application, _fld__Application, typeof(string));
+            serInfo.SetValue("Name", this, _fld__Name, _fld__Name, typeof(string));
+            serInfo.SetValue("Value", this, _fld__Value, _fld__Value, typeof(string));
         }
 
         void IOdbView.Attach(OdbDataProvider provider, ObDataCache cache)
@@ -168,7 +165,6 @@ namespace Telerik.Workflow
         /// </summary>
         public virtual void Create(Transaction tran, OdbDataProvider provider, ObDataCache cache)
         {
-            nn_committed();
             OdbClassHelper.CreateClass(this, tran, provider, cache, ref nn_state, ref nn_provider, ref nn_cache);
         }
 
@@ -188,10 +184,6 @@ namespace Telerik.Workflow
         void IOdbClass.BeginCommit()
         {
             OdbClassHelper.VerifyClass(this);
-            if (Application != null && Application.Length > 250)
-                throw new LengthException("Application", 250);
-            if (Name != null && Name.Length > 250)
-                throw new LengthException("Name", 250);
         }
 
         void IOdbClass.Join(Transaction tran)
@@ -202,21 +194,6 @@ namespace Telerik.Workflow
         void IOdbClass.Leave(Transaction tran, bool undo)
         {
             OdbClassHelper.LeaveTransaction(this, tran, undo, ref nn_transaction, ref nn_state);
-            if (undo)
-            {
-                _fld__Application = _org__Application;
-                _fld__Name = _org__Name;
-                _fld__Value = _org__Value;
-                return;
-            }
-            nn_committed();
-        }
-
-        private void nn_committed()
-        {
-            _org__Application = _fld__Application;
-            _org__Name = _fld__Name;
-            _org__Value = _fld__Value;
         }
 
         #endregion

@@ -73,7 +73,7 @@ namespace Telerik.Workflow.Tests
 
             Assert.Equal(WorkflowStatus.Completed, instance.Status);
             Assert.Null(runtime.GetWorkflow(id));
-            Assert.Empty(fixture.StoredWorkflow(fixture.Store, id));
+            Assert.Empty(fixture.StoredWorkflow(id));
             Assert.Empty(fixture.StoredActivities(typeof(SequenceWorkflow), ActivityExecutionStatus.Closed));
             Assert.Empty(fixture.StoredActivities(typeof(SequenceWorkflow), ActivityExecutionStatus.Initialized));
         }
@@ -113,7 +113,7 @@ namespace Telerik.Workflow.Tests
             tran.Commit();
 
             Assert.Null(runtime.GetWorkflow(instance.ID));
-            Assert.Empty(fixture.StoredWorkflow(fixture.Store, instance.ID));
+            Assert.Empty(fixture.StoredWorkflow(instance.ID));
             Assert.Null(OdbClass.LoadByPrimaryKey(root, fixture.Store, ObDataCache.Current));
         }
     }

@@ -76,10 +76,10 @@ namespace Telerik.Workflow.Tests
             return query;
         }
 
-        public GetWorkflow StoredWorkflow(OdbDataProvider store, Guid id)
+        public GetWorkflow StoredWorkflow(Guid id)
         {
             GetWorkflow query = new GetWorkflow();
-            query.Provider = store;
+            query.Provider = Store;
             query.WorkflowID = id;
             query.LoadAll();
             return query;
