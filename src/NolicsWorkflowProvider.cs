@@ -147,14 +147,16 @@ namespace Telerik.Workflow
         /// <summary>
         /// Gets all running workflows by workflow type.
         /// </summary>
-        /// <param name="type"></param>
+        /// <param name="type">The workflow type, or null for every type.</param>
         /// <returns></returns>
         public override LoadWorkflows GetRunningWorkflows(System.Type type)
         {
             LoadWorkflows result = new LoadWorkflows();
             result.Provider = this.odbProvider;
             result.Status = WorkflowStatus.Running;
-            result.Type = type.FullName; ;
+            // With no type the query's Type stays null, and workflows of every type are loaded.
+            if (type != null)
+                result.Type = type.FullName; ;
             result.LoadAll();
             return result;
         }

@@ -87,7 +87,12 @@ namespace Telerik.Workflow
         /// <returns>A WorkflowInstance instance </returns>
         public WorkflowInstance GetWorkflow(Guid id)
         {
-            return GetWorkflowInstance(id);
+            WorkflowInstance instance = GetWorkflowInstance(id);
+            // Attached like the instances that CreateWorkflow and LoadWorkflows hand out, so that
+            // Start executes the tree with this runtime.
+            if (instance != null)
+                instance.WorkflowRuntime = this;
+            return instance;
         }
 
         /// <summary>

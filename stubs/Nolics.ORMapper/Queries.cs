@@ -13,11 +13,17 @@ namespace Nolics.ORMapper.Base
 	{
 		internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
 		internal readonly Dictionary<string, Type> Types = new Dictionary<string, Type>();
+		/// <summary>The names whose last value was given as null.</summary>
+		internal readonly HashSet<string> Nulls = new HashSet<string>();
 
 		public void SetValue(string name, object owner, object value, object original, Type type)
 		{
 			Values[name] = Convert(value, type);
 			Types[name] = type;
+			if (value == null)
+				Nulls.Add(name);
+			else
+				Nulls.Remove(name);
 		}
 
 		/// <summary>Converts a value to a column's type; null becomes DBNull.</summary>
@@ -69,7 +75,8 @@ namespace Nolics.ORMapper.Base
 
 	/// <summary>
 	/// A list of the T rows where, for each property marked <see cref="QueryConditionAttribute"/>,
-	/// its column equals the parameter of that property's name.
+	/// its column equals the parameter of that property's name. A condition whose parameter is
+	/// null is not applied, as a procedure's "@P IS NULL OR C = @P" would.
 	/// </summary>
 	public class QueryProcedure<T> : List<T> where T : class, IOdbClass
 	{
@@ -88,7 +95,7 @@ namespace Nolics.ORMapper.Base
 			foreach (PropertyInfo property in GetType().GetProperties(Mapping.Flags))
 			{
 				QueryConditionAttribute condition = (QueryConditionAttribute)Attribute.GetCustomAttribute(property, typeof(QueryConditionAttribute));
-				if (condition == null)
+				if (condition == null || parameters.Nulls.Contains(property.Name))
 					continue;
 				object value;
 				parameters.Values.TryGetValue(property.Name, out value);

@@ -97,6 +97,30 @@ namespace Telerik.Workflow.Tests
         }
     }
 
+    /// <summary>Waits in a delay for 2 s after it is made, then adds its <see cref="Value"/>.</summary>
+    public class DelayedCallWorkflow : BuiltWorkflow
+    {
+        protected virtual int Value
+        {
+            get { return 1; }
+        }
+
+        protected override void Build()
+        {
+            Add<DelayActivity>(this, "delay").ExpiresAt = DateTime.Now.AddSeconds(2);
+            AddCall(this, "add", Value);
+        }
+    }
+
+    /// <summary>The same under another type, adding 10.</summary>
+    public class OtherDelayedCallWorkflow : DelayedCallWorkflow
+    {
+        protected override int Value
+        {
+            get { return 10; }
+        }
+    }
+
     /// <summary>Goes for approval, and is published on "publish".</summary>
     public class ReviewWorkflow : ApprovalWorkflow
     {
