@@ -54,6 +54,11 @@ namespace Telerik.Workflow {
 
         private void OnTimeCallback(object state) {
             base.Execute( (WorkflowRuntime) state );
+            // The timer fires once: it is released here, but stays set so that Execute does not
+            // arm it again.
+            if(_timer != null) {
+                _timer.Dispose();
+            }
         }
 
 

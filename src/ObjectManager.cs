@@ -153,7 +153,7 @@ namespace Telerik.Workflow
 		{
 			// The manager uses one provider for its whole life, picked by name from the instances
 			// shared by every manager of the same T.
-			_provider = Providers[provider];
+			Providers.TryGetValue(provider, out _provider);
 
 			// The message speaks of the default provider even when an explicit name was not found.
 			if (_provider == null)
@@ -173,11 +173,12 @@ namespace Telerik.Workflow
 				if (_initializeException != null)
 					throw _initializeException;
 
-				// The flag is checked outside the lock and not checked again inside it, so two
-				// threads that both see it unset will each build a new dictionary; the last one
-				// assigned is kept.
+				// The flag is checked again inside the lock, so a thread that waited there while
+				// another loaded the providers does not build a new dictionary.
 				lock (Lock)
 				{
+					if (_initialized)
+						return;
 					try
 					{
 						_providers = new Dictionary<string, T>();
@@ -188,11 +189,10 @@ namespace Telerik.Workflow
 						_initializeException = ex;
 						throw;
 					}
+					// The flag is set only after loading succeeds, since the catch rethrows before it
+					// is reached.
+					_initialized = true;
 				}
-				
-				// The flag is set only after loading succeeds, since the catch rethrows before it
-				// is reached.
-				_initialized = true;
 			}
 			else if (_initializeException != null)
 				throw _initializeException;

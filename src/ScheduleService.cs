@@ -47,33 +47,37 @@ namespace Telerik.Workflow {
 		}
 
 		public void Stop() {
-			if(timer != null){
-				timer.Dispose();
-				timer = null;
+			lock(scheduled) {
+				if(timer != null){
+					timer.Dispose();
+					timer = null;
+				}
 			}
 		}
 
 		/// <summary>
 		/// Adds an activity to the schedule unless one with the same persisted ID is already there,
 		/// then runs whatever is due. Re-sorting happens even when it is found, so a changed
-		/// ExpiresAt takes effect.
+		/// ExpiresAt takes effect. The schedule is locked, since the timer runs it on another thread.
 		/// </summary>
 		public void Submit(TimeActivity activity) {
 			if (activity == null) {
 				throw new System.ArgumentNullException("activity");
 			}
 			if (activity.ExpiresAt > DateTime.MinValue && activity.ExpiresAt < DateTime.MaxValue) {
-				System.Guid activityId = activity.GetPersisted().ID;
-				TimeActivity a = scheduled.Find(
-					delegate(TimeActivity ent) { 
-						return ent.GetPersisted().ID.Equals(activityId); } 
-				);
-				// Not found
-				if(a == null) {
-					scheduled.Add(activity);
+				lock(scheduled) {
+					System.Guid activityId = activity.GetPersisted().ID;
+					TimeActivity a = scheduled.Find(
+						delegate(TimeActivity ent) { 
+							return ent.GetPersisted().ID.Equals(activityId); } 
+					);
+					// Not found
+					if(a == null) {
+						scheduled.Add(activity);
+					}
+					Sort();
+					Execute();
 				}
-				Sort();
-				Execute();
 			}
 		}
 
@@ -86,34 +90,38 @@ namespace Telerik.Workflow {
 		}
 
 		private void Execute() {
-			if(timer == null) {
-				return;
-			}
-			// Because the list is sorted, the first activity that is not yet due ends the scan.
-			foreach(TimeActivity ta in scheduled) {
-				if(ta.ExpiresAt > System.DateTime.Now) {
-					break;
+			lock(scheduled) {
+				if(timer == null) {
+					return;
 				}
-				ta.TimerExecute(Runtime);
-				remove.Add(ta);
-			}
-			// Removal happens after the loop because a list cannot be changed while foreach walks
-			// it.
-			foreach(TimeActivity ta in remove) {
-				scheduled.Remove(ta);
-			}
-			remove.Clear();
-			if(scheduled.Count > 0) {
-				// We only keep a single next timer in memory so that 
-				// there is no need to stuff a very big list to the memory
-				TimeActivity ta = scheduled[0];
-				// An activity can become due while the others run; it is handled now rather than
-				// by a zero-length timer.
-				if(ta.ExpiresAt <= System.DateTime.Now) {
-					Execute();
-				} else {
-					// A zero period makes the timer fire once.
-					timer.Change(ta.ExpiresAt - System.DateTime.Now, new System.TimeSpan(0));
+				// Because the list is sorted, the first activity that is not yet due ends the scan.
+				// The scan walks a copy, since a workflow that goes on to another time activity
+				// submits it to the list from inside the loop.
+				foreach(TimeActivity ta in scheduled.ToArray()) {
+					if(ta.ExpiresAt > System.DateTime.Now) {
+						break;
+					}
+					ta.TimerExecute(Runtime);
+					remove.Add(ta);
+				}
+				// Removal happens after the loop because a list cannot be changed while foreach walks
+				// it.
+				foreach(TimeActivity ta in remove) {
+					scheduled.Remove(ta);
+				}
+				remove.Clear();
+				if(scheduled.Count > 0) {
+					// We only keep a single next timer in memory so that 
+					// there is no need to stuff a very big list to the memory
+					TimeActivity ta = scheduled[0];
+					// An activity can become due while the others run; it is handled now rather than
+					// by a zero-length timer.
+					if(ta.ExpiresAt <= System.DateTime.Now) {
+						Execute();
+					} else {
+						// A zero period makes the timer fire once.
+						timer.Change(ta.ExpiresAt - System.DateTime.Now, new System.TimeSpan(0));
+					}
 				}
 			}
 		}

@@ -548,7 +548,6 @@ namespace Telerik.Workflow
             serInfo.SetValue("ID", this, GuidValueAttribute.ValueToDS(_fld__ID), GuidValueAttribute.ValueToDS(_org__ID), typeof(Guid));
             serInfo.SetValue("Type", this, _fld__Type, _org__Type, typeof(string));
             serInfo.SetValue("Status", this, (int)_fld__StatusImpl, (int)_org__StatusImpl, typeof(int));
-            serInfo.SetValue("Status", this, _fld__StatusImpl, _org__StatusImpl, typeof(int));
             serInfo.SetValue("Activity_ID", this, GuidValueAttribute.ValueToDS(_fld__Activity_ID), GuidValueAttribute.ValueToDS(_org__Activity_ID), typeof(Guid));
         }
 

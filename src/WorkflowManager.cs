@@ -79,7 +79,8 @@ namespace Telerik.Workflow {
 			get {
 				if(_instance == null) {
 					lock(Lock) {
-						_instance = new WorkflowManager();
+						if(_instance == null)
+							_instance = new WorkflowManager();
 					}
 				}
 				return _instance;

@@ -23,6 +23,10 @@ namespace Telerik.Workflow
         /// services are not yet set up.
         /// </summary>
         private static WorkflowRuntime _instance;
+        /// <summary>
+        /// Held while Instance makes the default runtime.
+        /// </summary>
+        private static readonly object _instanceLock = new object();
 
         private string _name;
         private object _servicesLock;
@@ -72,10 +76,12 @@ namespace Telerik.Workflow
         {
             get
             {
-                // Not synchronized. If two threads race here, the counter in Initialize lets only
-                // one construction succeed and the other throws.
+                // Checked again under a lock, so a thread that reads Instance while another is
+                // making the runtime waits for it instead of making a second one.
                 if (_instance == null)
-                    new WorkflowRuntime();//Creates the default instance of WorkflowRuntime 
+                    lock (_instanceLock)
+                        if (_instance == null)
+                            new WorkflowRuntime();//Creates the default instance of WorkflowRuntime 
 
                 return _instance;
             }

@@ -90,6 +90,11 @@ namespace Telerik.Workflow.WebControls {
                     InitWorkflowRuntime();
                 }
             }
+            // A binding whose data source gave no workflow id shows the workflow kept in control
+            // state, whose commands this request has not loaded yet.
+            if(dataBinding && commands == null) {
+                InitWorkflowRuntime();
+            }
 
 			// Initialize template
 			for(int i = 0; i < count; i++){

@@ -118,6 +118,9 @@ namespace Telerik.Workflow.Tests
         [Fact]
         public void DelayAndTimerContinueAfterTheirTime()
         {
+            // The timer already due runs in Start, and its workflow goes on to the next timer.
+            WorkflowInstance due = Started(typeof(DueTimerWorkflow));
+            Assert.Equal(ActivityExecutionStatus.Closed, Stored<Activity>(due, "due").Status);
             WorkflowInstance instance = Started(typeof(TimedWorkflow));
             Assert.Equal(ActivityExecutionStatus.Executing, Stored<Activity>(instance, "delay").Status);
 
@@ -128,6 +131,7 @@ namespace Telerik.Workflow.Tests
             for (int i = 0; i < 100 && fixture.Runtime.GetWorkflow(instance.ID) != null; i++)
                 Thread.Sleep(50);
             Assert.Null(fixture.Runtime.GetWorkflow(instance.ID));
+            Assert.Null(fixture.Runtime.GetWorkflow(due.ID));
         }
 
         [Fact]

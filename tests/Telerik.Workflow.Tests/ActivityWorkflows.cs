@@ -88,6 +88,16 @@ namespace Telerik.Workflow.Tests
         }
     }
 
+    /// <summary>A timer due when it starts, then one due 0.5 s after the workflow is made.</summary>
+    public class DueTimerWorkflow : BuiltWorkflow
+    {
+        protected override void Build()
+        {
+            Add<TimeActivity>(this, "due").ExpiresAt = DateTime.Now;
+            Add<TimeActivity>(this, "timer").ExpiresAt = DateTime.Now.AddSeconds(0.5);
+        }
+    }
+
     /// <summary>Waits in a timer due 2 s after it is made.</summary>
     public class LongTimerWorkflow : BuiltWorkflow
     {

@@ -33,6 +33,14 @@ namespace Telerik.Workflow.Tests
             Assert.True(stored.Tables.Contains("sf_Activity"));
             Assert.True(stored.Tables.Contains("sf_WorkflowInstance"));
             Assert.True(stored.Tables.Contains("sf_Variable"));
+
+            WorkflowFixture.InNewProcess("managers.xml", MakeTwoManagersAtOnce);
+        }
+
+        /// <summary>Managers made on two threads at once, as a process begins, both find the provider.</summary>
+        private static void MakeTwoManagersAtOnce()
+        {
+            WorkflowFixture.TwiceAtOnce(() => Assert.IsType<NolicsWorkflowProvider>(new WorkflowManager().Provider));
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace Telerik.Workflow.Tests
     [Collection("Workflow")]
     public class ReloadTests
     {
-        private static AppDomain NewProcess(string store)
+        internal static AppDomain NewProcess(string store)
         {
             string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, store + ".config");
             File.WriteAllText(config, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Nolics.ORMapper.Base;
 using Xunit;
 
@@ -53,6 +54,17 @@ namespace Telerik.Workflow.Tests
             Assert.Throws<InvalidOperationException>(() => runtime.GetService<IGreeter>());
             Assert.Equal(new object[] { loud, plain }, runtime.GetAllServices(typeof(Greeter)));
             Assert.Empty(runtime.GetAllServices(typeof(IDisposable)));
+
+            WorkflowFixture.InNewProcess("instance.xml", ReadInstanceTwiceAtOnce);
+        }
+
+        /// <summary>Two threads that read Instance at once, as a process begins, get one runtime.</summary>
+        private static void ReadInstanceTwiceAtOnce()
+        {
+            WorkflowRuntime[] runtimes = new WorkflowRuntime[2];
+            int next = -1;
+            WorkflowFixture.TwiceAtOnce(() => runtimes[Interlocked.Increment(ref next)] = WorkflowRuntime.Instance);
+            Assert.Same(runtimes[0], runtimes[1]);
         }
 
         [Fact]

@@ -26,6 +26,20 @@ namespace Telerik.Workflow.Tests
         }
 
         /// <summary>
+        /// The control on a postback: its control state back, bound to a data source with no item.
+        /// </summary>
+        private static T Rebound<T>(T bound) where T : CompositeDataBoundControl, new()
+        {
+            T control = new T();
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            object state = typeof(T).GetMethod("SaveControlState", flags).Invoke(bound, null);
+            typeof(T).GetMethod("LoadControlState", flags).Invoke(control, new object[] { state });
+            control.DataSource = new Guid[0];
+            control.DataBind();
+            return control;
+        }
+
+        /// <summary>
         /// Clicks a button as its postback would.
         /// </summary>
         private static void Click(Control button)
@@ -59,6 +73,9 @@ namespace Telerik.Workflow.Tests
             commands.Command += (sender, e) => raised = e.CommandArgument;
             Click(commands.Controls[2]);
             Assert.Equal("decline", raised);
+
+            Assert.Equal(2, Rebound(menu).CommandsCount);
+            Assert.Equal(2, Rebound(commands).CommandsCount);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Nolics.ORMapper.Base;
 using Telerik.DataAccess;
 using Xunit;
@@ -83,6 +84,47 @@ namespace Telerik.Workflow.Tests
             query.WorkflowID = id;
             query.LoadAll();
             return query;
+        }
+
+        /// <summary>
+        /// Runs <paramref name="body"/> in a new process on a new store of its own, which ends then.
+        /// </summary>
+        public static void InNewProcess(string store, CrossAppDomainDelegate body)
+        {
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, store));
+            AppDomain process = ReloadTests.NewProcess(store);
+            try
+            {
+                process.DoCallBack(body);
+            }
+            finally
+            {
+                AppDomain.Unload(process);
+            }
+        }
+
+        /// <summary>
+        /// Runs <paramref name="body"/> on two threads that start together; throws what either threw.
+        /// </summary>
+        public static void TwiceAtOnce(ThreadStart body)
+        {
+            Barrier start = new Barrier(2);
+            Exception error = null;
+            Thread[] threads = new Thread[2];
+            for (int i = 0; i < threads.Length; i++)
+            {
+                threads[i] = new Thread(() =>
+                {
+                    start.SignalAndWait();
+                    try { body(); }
+                    catch (Exception e) { error = e; }
+                });
+                threads[i].Start();
+            }
+            foreach (Thread thread in threads)
+                thread.Join();
+            if (error != null)
+                throw error;
         }
     }
 
