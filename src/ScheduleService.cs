@@ -104,8 +104,7 @@ namespace Telerik.Workflow {
 					ta.TimerExecute(Runtime);
 					remove.Add(ta);
 				}
-				// Removal happens after the loop because a list cannot be changed while foreach walks
-				// it.
+				// Removal happens after the loop, from the list itself.
 				foreach(TimeActivity ta in remove) {
 					scheduled.Remove(ta);
 				}
