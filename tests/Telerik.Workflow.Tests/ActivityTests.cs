@@ -128,7 +128,8 @@ namespace Telerik.Workflow.Tests
                 Thread.Sleep(50);
             Assert.Equal(ActivityExecutionStatus.Closed, Stored<Activity>(instance, "delay").Status);
             Assert.Equal(ActivityExecutionStatus.Executing, Stored<Activity>(instance, "timer").Status);
-            for (int i = 0; i < 100 && fixture.Runtime.GetWorkflow(instance.ID) != null; i++)
+            // The timer thread deletes the workflow, and its commit is over once the instance is dead.
+            for (int i = 0; i < 100 && ((IOdbClass)instance).CurrentState != OdbObjectStates.Dead; i++)
                 Thread.Sleep(50);
             Assert.Null(fixture.Runtime.GetWorkflow(instance.ID));
             Assert.Null(fixture.Runtime.GetWorkflow(due.ID));
