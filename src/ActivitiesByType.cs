@@ -41,9 +41,9 @@ namespace Telerik.Workflow
 		/// <param name="serInfo">Serialization information</param>
 		protected override void nn_SaveQueryData(OdbQuerySerialization serInfo) {
 			base.nn_SaveQueryData(serInfo);
-			// Status is passed as an int converted through byte. Both the new and the original value
+			// Status is passed as an int. Both the new and the original value
 			// are the same, because a query has no earlier state.
-			serInfo.SetValue("Status", this, (int)(byte)_fld__Status, (int)(byte)_fld__Status, typeof(int));
+			serInfo.SetValue("Status", this, (int)_fld__Status, (int)_fld__Status, typeof(int));
 			serInfo.SetValue("Type", this, _fld__Type, _fld__Type, typeof(string));
 		}
 		/// <summary>

@@ -90,7 +90,7 @@ namespace Telerik.Workflow
 			// Types are compared exactly, so an object whose type derives from one of the listed
 			// types does not count as a match.
 			if (_transaction != null)
-				foreach (Nolics.ORMapper.Base.IOdbClass c in (IEnumerable<Nolics.ORMapper.Base.IOdbClass>)_transaction)
+				foreach (Nolics.ORMapper.Base.IOdbClass c in _transaction)
 					foreach (Type t in types)
 						if (c.GetType().Equals(t))
 							return true;

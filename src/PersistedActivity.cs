@@ -347,8 +347,8 @@ namespace Telerik.Workflow
 			serInfo.SetValue("Name", this, _fld__Name, _org__Name, typeof(string));
 			serInfo.SetValue("Type", this, _fld__Type, _org__Type, typeof(string));
 			serInfo.SetValue("Properties", this, _fld__Properties, _org__Properties, typeof(byte[]));
-			// Status is written as an int from a byte.
-			serInfo.SetValue("Status", this, (int)(byte)_fld__StatusImpl, (int)(byte)_org__StatusImpl, typeof(int));
+			// Status is written as an int.
+			serInfo.SetValue("Status", this, (int)_fld__StatusImpl, (int)_org__StatusImpl, typeof(int));
 			serInfo.SetValue("Ordinal", this, ShortValueAttribute.ValueToDS(_fld__Ordinal), ShortValueAttribute.ValueToDS(_org__Ordinal), typeof(short));
 		}
 		public virtual void Create(Transaction tran, OdbDataProvider provider, ObDataCache cache) {

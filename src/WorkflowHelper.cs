@@ -83,7 +83,7 @@ namespace Telerik.Workflow {
 			Array values = Enum.GetValues(typeof(ApprovalStatus));
 			ListDictionary d = new ListDictionary();
 			for(int i = 0; i < names.Length; i++){
-				d.Add(names[i], (ApprovalStatus) values.GetValue(i));
+				d.Add(names[i], values.GetValue(i));
 			}
 			return d;
 		}

@@ -531,9 +531,9 @@ namespace Telerik.Workflow
         protected virtual void nn_LoadedDSData(GroupLoader loader)
         {
             // The linked activity is preloaded only when the group load included it.
-            if (LinkToAttribute.LoadedInGroup(loader, (string)null))
+            if (LinkToAttribute.LoadedInGroup(loader, null))
             {
-                LinkToAttribute.PreloadLink((IOdbView)m_activity);
+                LinkToAttribute.PreloadLink(m_activity);
             }
         }
 

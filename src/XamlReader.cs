@@ -33,10 +33,10 @@ namespace Telerik.Workflow
 
             // The type needs a public parameterless constructor. Attributes on the root element
             // are never applied; only child elements go through AddParams.
-            Object rootObj = Activity.Load(rootType, null, tran);
-            CreateHirarchy((Activity)rootObj, root);
+            Activity rootObj = Activity.Load(rootType, null, tran);
+            CreateHirarchy(rootObj, root);
             
-            return (Activity)rootObj;
+            return rootObj;
         }
 
         /// <summary>
@@ -61,10 +61,10 @@ namespace Telerik.Workflow
 
                 // Properties are set before the activity is added to its parent, and each child is
                 // attached before its own children are built.
-                object obj = Activity.Load(type, null, parentAct.Transaction);
+                Activity obj = Activity.Load(type, null, parentAct.Transaction);
                 AddParams(obj, child);
-                parentAct.AddActivity((Activity)obj, ((Activity)obj).Name);
-                CreateHirarchy((Activity)obj, child);
+                parentAct.AddActivity(obj, obj.Name);
+                CreateHirarchy(obj, child);
             }
         }
 
