@@ -156,7 +156,7 @@ namespace Telerik.Workflow
             result.Status = WorkflowStatus.Running;
             // With no type the query's Type stays null, and workflows of every type are loaded.
             if (type != null)
-                result.Type = type.FullName; ;
+                result.Type = type.FullName;
             result.LoadAll();
             return result;
         }

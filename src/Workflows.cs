@@ -64,7 +64,6 @@ namespace Telerik.Workflow
         {
             base.nn_SaveQueryData(serInfo);
             serInfo.SetValue("Status", this, (int)_fld__Status, (int)_fld__Status, typeof(int));
-            serInfo.SetValue("Status", this, _fld__Status, _fld__Status, typeof(int));
             serInfo.SetValue("Type", this, _fld__Type, _fld__Type, typeof(string));
         }
 
@@ -141,7 +140,6 @@ namespace Telerik.Workflow
         {
             base.nn_SaveQueryData(serInfo);
             serInfo.SetValue("Status", this, (int)_fld__Status, (int)_fld__Status, typeof(int));
-            serInfo.SetValue("Status", this, _fld__Status, _fld__Status, typeof(int));
         }
 
         /// <summary>
