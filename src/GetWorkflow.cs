@@ -45,11 +45,11 @@ namespace Telerik.Workflow
 		public static GetWorkflow GetResults( Guid p__WorkflowID )
 		{  
 
-			GetWorkflow query1=new GetWorkflow();
-			query1.WorkflowID  = p__WorkflowID ;
+			GetWorkflow query=new GetWorkflow();
+			query.WorkflowID  = p__WorkflowID ;
 			
-			query1.LoadAll();
-			return query1;
+			query.LoadAll();
+			return query;
 
 		}
 	}

@@ -224,23 +224,23 @@ namespace Telerik.Workflow
 		/// <param name="providerType">The provider type</param>
 		private static T InstantiateProvider(ProviderSettings providerSettings, Type providerType)
 		{
-			T assemblyInstance = default(T);
-			string assemblyName;
+			T instance = default(T);
+			string typeName;
 			Type pt = null;
 
 			try
 			{
 				// The type attribute is trimmed, so padding around the name in the configuration
 				// is tolerated.
-				assemblyName = (providerSettings.Type == null)? null : providerSettings.Type.Trim();
-				if (string.IsNullOrEmpty(assemblyName))
+				typeName = (providerSettings.Type == null)? null : providerSettings.Type.Trim();
+				if (string.IsNullOrEmpty(typeName))
 					throw new ArgumentException("No Type Name");
 				// The type is looked up case-sensitively and must resolve; a name it cannot find
 				// throws here rather than returning null.
-				pt = Type.GetType(assemblyName, true, false);
+				pt = Type.GetType(typeName, true, false);
 				if (!providerType.IsAssignableFrom(pt))
 					throw new ArgumentException(string.Concat("Provider must implement type", " ", providerType.ToString()));
-				assemblyInstance = (T)Activator.CreateInstance(pt);
+				instance = (T)Activator.CreateInstance(pt);
 			}
 			catch (Exception e)
 			{
@@ -264,9 +264,9 @@ namespace Telerik.Workflow
 
 			// The provider is initialized outside the try, so errors from its own Initialize reach
 			// the caller without being wrapped.
-			assemblyInstance.Initialize(providerSettings.Name, config);
+			instance.Initialize(providerSettings.Name, config);
 
-			return assemblyInstance;
+			return instance;
 		}
 		/// <summary>
 		/// The lock object is static but is not generic-parameter specific to callers outside; it

@@ -176,7 +176,7 @@ namespace Telerik.Workflow
                 Status = WorkflowStatus.Running;
                 // Handlers must be attached before Execute, so that closes raised during the run
                 // reach activity_ExecutionStatusChanged.
-                AsignActivities(Activity);
+                SubscribeToActivities(Activity);
                 ActivityExecutionStatus retVal = Activity.Execute(this._runtime);
                 // Closed means the tree finished during Execute. The Dead check skips this step
                 // when the instance was already deleted, for example by the root close handler.
@@ -195,12 +195,12 @@ namespace Telerik.Workflow
         /// Subscribes to the whole tree recursively. Each call adds another handler to every
         /// activity.
         /// </summary>
-        private void AsignActivities(Activity activity)
+        private void SubscribeToActivities(Activity activity)
         {
             activity.ExecutionStatusChanged += new ExecutionChangedEventHandler(activity_ExecutionStatusChanged);
             foreach (Activity act in activity.Activities)
             {
-                AsignActivities(act);
+                SubscribeToActivities(act);
             }
         }
         #endregion

@@ -231,17 +231,15 @@ namespace Telerik.Workflow
 
             lock (_servicesLock)
             {
-                ReadOnlyCollection<object> result;
                 // The result is a copy, so it does not change when services are added later. It is
                 // empty for an unregistered type.
-                List<object> builderList = new List<object>();
+                List<object> result = new List<object>();
 
                 if (_services.ContainsKey(serviceType))//Search the specified type if included in the DICTIONARY
-                    builderList.AddRange(_services[serviceType]); //If so it is added into the result 
+                    result.AddRange(_services[serviceType]); //If so it is added into the result 
 
 
-                result = new ReadOnlyCollection<object>(builderList);
-                return result;
+                return new ReadOnlyCollection<object>(result);
             }
 
         }
@@ -312,17 +310,17 @@ namespace Telerik.Workflow
                 // The loop stops after Object, whose BaseType is null.
                 while (type != null)
                 {
-                    List<object> builderList = null;
+                    List<object> typeList = null;
 
                     if (_services.ContainsKey(type))
-                        builderList = _services[type];
+                        typeList = _services[type];
                     else
                     {
-                        builderList = new List<object>();
-                        _services.Add(type, builderList);
+                        typeList = new List<object>();
+                        _services.Add(type, typeList);
                     }
 
-                    builderList.Add(service);
+                    typeList.Add(service);
 
                     type = type.BaseType;
 

@@ -87,13 +87,13 @@ namespace Telerik.Workflow.WebControls {
                 // Only the first item of the data source is read, and it must be a workflow Guid.
                 if(e.MoveNext()){
                     workflowInstanceId = (Guid) e.Current;
-                    InitWorkflowRuntime();
+                    LoadWorkflow();
                 }
             }
             // A binding whose data source gave no workflow id shows the workflow kept in control
             // state, whose commands this request has not loaded yet.
             if(dataBinding && commands == null) {
-                InitWorkflowRuntime();
+                LoadWorkflow();
             }
 
 			// Initialize template
@@ -133,7 +133,7 @@ namespace Telerik.Workflow.WebControls {
 
         #endregion
 
-        private void InitWorkflowRuntime() {
+        private void LoadWorkflow() {
             workflow = WorkflowRuntime.Instance.GetWorkflow(workflowInstanceId);
             commands = new List<EventActivity>();
             if(workflow != null) {

@@ -86,13 +86,13 @@ namespace Telerik.Workflow.WebControls {
                 System.Collections.IEnumerator e = dataSource.GetEnumerator();
                 if(e.MoveNext()){
                     workflowInstanceId = (Guid) e.Current;
-                    InitWorkflowRuntime();
+                    LoadWorkflow();
                 }
             }
             // A binding whose data source gave no workflow id shows the workflow kept in control
             // state, whose commands this request has not loaded yet.
             if(dataBinding && commands == null) {
-                InitWorkflowRuntime();
+                LoadWorkflow();
             }
             // Initialize template
             for(int i = 0; i < count; i++){
@@ -127,7 +127,7 @@ namespace Telerik.Workflow.WebControls {
 
             // The command list is rebuilt from the workflow store, since only the ID and count
             // survive the postback.
-            InitWorkflowRuntime();
+            LoadWorkflow();
             int index = int.Parse((String) e.CommandArgument);
             // An index beyond the current list is ignored, for example when the workflow now has
             // fewer commands.
@@ -143,7 +143,7 @@ namespace Telerik.Workflow.WebControls {
 		}
 
         #endregion
-        private void InitWorkflowRuntime() {
+        private void LoadWorkflow() {
             workflow = WorkflowRuntime.Instance.GetWorkflow(workflowInstanceId);
             commands = new List<EventActivity>();
             if(workflow != null) {
