@@ -43,8 +43,8 @@ namespace Telerik.Workflow {
                 // A time already past runs the continuation at once on the calling thread.
                 if(ts.Ticks > 0) {
                     TimerCallback tcb = new TimerCallback(OnTimeCallback);
-                    // A period of -1 ms makes the timer fire only once.
-                    _timer = new Timer(tcb, runtime, ts, new TimeSpan(-1));
+                    // An infinite period makes the timer fire only once.
+                    _timer = new Timer(tcb, runtime, ts, Timeout.InfiniteTimeSpan);
                 } else {
                     OnTimeCallback(runtime);
                 }

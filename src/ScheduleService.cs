@@ -119,7 +119,7 @@ namespace Telerik.Workflow {
 						Execute();
 					} else {
 						// A zero period makes the timer fire once.
-						timer.Change(ta.ExpiresAt - System.DateTime.Now, new System.TimeSpan(0));
+						timer.Change(ta.ExpiresAt - System.DateTime.Now, System.TimeSpan.Zero);
 					}
 				}
 			}

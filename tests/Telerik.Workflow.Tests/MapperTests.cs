@@ -5,7 +5,7 @@ using Xunit;
 namespace Telerik.Workflow.Tests
 {
     /// <summary>
-    /// The rules of the mapper replacement that the jobs rest on.
+    /// The rules of the mapper replacement that the workflows rest on.
     /// </summary>
     [Collection("Workflow")]
     public class MapperTests
